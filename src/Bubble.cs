@@ -69,18 +69,17 @@ public class Bubble : MonoBehaviour
         {
             BubbleMatsDict.Add(mat.Type, mat);
         }
-    }
 
-    private void Start()
-    {
+        // Created here, not in Start: World calls Setup, which starts it, as soon as the bubble
+        // leaves the pool, before its Start has run.
         this.bubbleRiotInstance = RuntimeManager.CreateInstance("event:/bubble_riot");
     }
 
     public void Setup()
     {
         Reset();
-        // The riot event created in Start is started here on every Setup, including the re-setup
-        // done just before a popped bubble goes back to the pool.
+        // The riot event created in Awake is started on every Setup, each time the bubble leaves
+        // the pool.
         this.bubbleRiotInstance.start();
     }
 

@@ -26,4 +26,15 @@ public partial class Singleton<T> : MonoBehaviour where T : Component
             return instance;
         }
     }
+
+    /// <summary>
+    /// Registers this component as the instance when none is registered yet.
+    /// </summary>
+    protected void Awake()
+    {
+        if (instance == null)
+        {
+            instance = this as T;
+        }
+    }
 }

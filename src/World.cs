@@ -150,9 +150,6 @@ public class World : MonoBehaviour
                             
                             this.bubblesByType[bubble.BubbleType].Remove(bubble);
                             
-                            // Setup before returning to the pool resets size and type, and
-                            // restarts the riot sound on a bubble that is then deactivated.
-                            bubbleCollider.GetBubble().Setup();
                             this.OnBubbleDestroyed(bubbleCollider.GetBubble().gameObject);
                         }
                     }

@@ -83,6 +83,16 @@ public class Bubble : MonoBehaviour
         this.bubbleRiotInstance.start();
     }
 
+    /// <summary>
+    /// A bubble going back to the pool, popped or cleared by World.ResetAll while still held, stops
+    /// its sounds; Setup starts the riot again.
+    /// </summary>
+    private void OnDisable()
+    {
+        this.bubbleRiotInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        this.bubbleReduceInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+    }
+
     private void Reset()
     {
         this.SetCurrentScale(this.bubbleData.MinSize);
@@ -166,6 +176,8 @@ public class Bubble : MonoBehaviour
         {
             this.bubbleReduceInstance = RuntimeManager.CreateInstance("event:/bubble_reduce");
             this.bubbleReduceInstance.start();
+            // Released now, as each hold makes a new instance: FMOD frees it once it is stopped.
+            this.bubbleReduceInstance.release();
             this.bubbleReduceInstance.setParameterByName("bubble_instensity", 100f * (1f - SizePercentage));
         }
 

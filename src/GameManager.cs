@@ -131,10 +131,10 @@ public class GameManager : Singleton<GameManager>
     {
         RuntimeManager.StudioSystem.setParameterByName("revolt_level", GetRiotIntensity());
 
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (IsPlaying && Input.GetKeyDown(KeyCode.Escape))
         {
-            // Escape calls GameOver even in the menu, which raises OnGameOver and stops the music
-            // again.
+            // Escape ends a running round only; in the menu or on the game-over screen it does
+            // nothing.
             this.GameOver();
         }
 

@@ -38,9 +38,9 @@ public class ObjectRotation : MonoBehaviour
 
             RotateObject(deltaMouse);
 
-            // Stores the drag for coasting after release; it is scaled again inside RotateObject,
-            // so the spin uses rotationSpeed and deltaTime twice.
-            spinVelocity = deltaMouse * rotationSpeed * Time.deltaTime;
+            // Stores the drag for coasting after release; RotateObject scales it by rotationSpeed
+            // and deltaTime.
+            spinVelocity = deltaMouse;
         }
         else if (spinVelocity.magnitude > 0.01f)
         {

@@ -152,9 +152,14 @@ namespace UnityEngine
             return this.components.OfType<T>().FirstOrDefault();
         }
 
+        /// <summary>
+        /// Deactivating sends OnDisable to the running scripts that it stops, as Unity does.
+        /// </summary>
         public void SetActive(bool value)
         {
+            List<MonoBehaviour> running = Engine.Components<MonoBehaviour>().Where(script => script.awoken && script.enabled).ToList();
             this.activeSelf = value;
+            running.Where(script => !script.gameObject.activeInHierarchy).ToList().ForEach(script => Engine.Send(script, "OnDisable"));
             Engine.AwakeAll();
         }
     }
@@ -398,7 +403,7 @@ namespace UnityEngine
         /// <summary>
         /// Calls the script's message method, private or inherited, if it has one.
         /// </summary>
-        private static void Send(MonoBehaviour script, string message)
+        internal static void Send(MonoBehaviour script, string message)
         {
             for (Type type = script.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
             {

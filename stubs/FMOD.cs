@@ -5,12 +5,13 @@ using System.Collections.Generic;
 namespace FMODUnity
 {
     /// <summary>
-    /// Stand-in's own record of an event instance: its event path, whether it plays, its parameters.
+    /// Stand-in's own record of an event instance: its event path, whether it plays and was released, its parameters.
     /// </summary>
     public class EventRecord
     {
         public string Path;
         public bool Playing;
+        public bool Released;
         public readonly Dictionary<string, float> Parameters = new Dictionary<string, float>();
     }
 
@@ -70,6 +71,24 @@ namespace FMOD.Studio
         public void stop(STOP_MODE mode)
         {
             this.record?.Playing = false;
+            this.Drop();
+        }
+
+        public void release()
+        {
+            this.record?.Released = true;
+            this.Drop();
+        }
+
+        /// <summary>
+        /// As in FMOD, a released instance is gone once it has stopped.
+        /// </summary>
+        private void Drop()
+        {
+            if (this.record is { Released: true, Playing: false })
+            {
+                FMODUnity.RuntimeManager.Instances.Remove(this.record);
+            }
         }
 
         public void setParameterByName(string name, float value)

@@ -203,16 +203,21 @@ public class GameTests
     [Fact]
     public void MenuButtonClearsTheRound()
     {
-        StartRound();
-        Engine.Run(15);
+        Bubble bubble = OneFrontBubble();
+        Engine.Run(10);
+        Input.mousePosition = ScreenPoint(bubble);
+        Input.SetMouseButton(0, true);
+        Engine.Frame();
         Player.Press(KeyCode.Escape);
+        Input.SetMouseButton(0, false);
+        Assert.True(Playing("event:/bubble_reduce"));
 
         Scene.UIManager.Signal_OnMenuClicked();
         Assert.Equal(new[] { "UIAnim_MainMenu", "MainCamera_MainMenu", "LeftHand_MainMenu", "RightHand_MainMenu" }, AnimatorStates());
         Assert.All(Scene.Bars, bar => Assert.Equal(0, bar.value));
         Assert.Equal("0", Scene.Days.text);
         Assert.Empty(Scene.ActiveBubbles);
-        Assert.True(Playing("event:/bgm_play"));
+        Assert.Equal(new[] { "event:/bgm_play" }, RuntimeManager.Instances.Where(instance => instance.Playing).Select(instance => instance.Path));
     }
 
     [Fact]

@@ -157,9 +157,9 @@ namespace UnityEngine
         /// </summary>
         public void SetActive(bool value)
         {
-            List<MonoBehaviour> running = Engine.Components<MonoBehaviour>().Where(script => script.awoken && script.enabled).ToList();
+            List<MonoBehaviour> running = Engine.Components<MonoBehaviour>().Where(script => script.awoken && Engine.Runs(script)).ToList();
             this.activeSelf = value;
-            running.Where(script => !script.gameObject.activeInHierarchy).ToList().ForEach(script => Engine.Send(script, "OnDisable"));
+            running.Where(script => !Engine.Runs(script)).ToList().ForEach(script => Engine.Send(script, "OnDisable"));
             Engine.AwakeAll();
         }
     }
@@ -395,7 +395,7 @@ namespace UnityEngine
             }
         }
 
-        private static bool Runs(MonoBehaviour script)
+        internal static bool Runs(MonoBehaviour script)
         {
             return script.enabled && !script.destroyed && script.gameObject.activeInHierarchy;
         }

@@ -5,7 +5,8 @@ using System.Collections.Generic;
 namespace FMODUnity
 {
     /// <summary>
-    /// Stand-in's own record of an event instance: its event path, whether it plays and was released, its parameters.
+    /// Stand-in's own record of an event instance: its event path, whether it plays and was released,
+    /// its parameters.
     /// </summary>
     public class EventRecord
     {

@@ -93,10 +93,10 @@ public class World : MonoBehaviour
                 Vector3 direction = spawnPos - this.root.transform.position;
                 // Faces the bubble outward from the world root so it sits on the surface.
                 Quaternion rotation = Quaternion.LookRotation(direction.normalized);
-                GameObject bubberGO = this.bubblesPooler.SpawnFromPool(BUBBLE_TAG, spawnPos, rotation);
-                if (bubberGO != null)
+                GameObject bubbleGO = this.bubblesPooler.SpawnFromPool(BUBBLE_TAG, spawnPos, rotation);
+                if (bubbleGO != null)
                 {
-                    Bubble bubble = bubberGO.GetComponent<Bubble>();
+                    Bubble bubble = bubbleGO.GetComponent<Bubble>();
                     if (bubble != null)
                     {
                         // Setup runs before registering so BubbleId and BubbleType are final when

@@ -1,6 +1,6 @@
 using UnityEngine;
 
 /// <summary>
-/// Marker attribute; the shown code only tags a field with it.
+/// Marks a field to be shown in the inspector but not edited.
 /// </summary>
 public class DisplayWithoutEdit : PropertyAttribute { }

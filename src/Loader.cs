@@ -8,7 +8,7 @@ public class Loader : Singleton<Loader>
 {
     void Awake()
     {
-        // Runs Singleton's Awake if the partial class defines one; the frame cap of 60 limits how
+        // Runs Singleton's Awake, which registers this instance; the frame cap of 60 limits how
         // often all frame-rate work runs.
         base.Awake();
         Application.targetFrameRate = 60;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// No members.
-/// </summary>
 public class PowerUp : MonoBehaviour
 {
     

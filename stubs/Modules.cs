@@ -143,9 +143,9 @@ namespace UnityEngine
                 float radius = Mathf.Max(scale.x, scale.y, scale.z) / 2;
                 Vector3 toCenter = collider.transform.position - ray.origin;
                 float along = Vector3.Dot(toCenter, ray.direction);
-                float halfChord = radius * radius - Vector3.Dot(toCenter, toCenter) + along * along;
-                float distance = along - MathF.Sqrt(halfChord);
-                if (halfChord >= 0 && distance >= 0 && distance < nearest)
+                float halfChordSquared = radius * radius - Vector3.Dot(toCenter, toCenter) + along * along;
+                float distance = along - MathF.Sqrt(halfChordSquared);
+                if (halfChordSquared >= 0 && distance >= 0 && distance < nearest)
                 {
                     nearest = distance;
                     hitInfo.collider = collider;

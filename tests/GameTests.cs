@@ -21,7 +21,7 @@ public class GameTests
 
     private static void RunUntil(Func<bool> condition, float seconds)
     {
-        for (int i = 0; i < seconds * 60 && !condition(); i++)
+        for (int i = 0; i < seconds / Time.deltaTime && !condition(); i++)
         {
             Engine.Frame();
         }
